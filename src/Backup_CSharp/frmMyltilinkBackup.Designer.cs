@@ -1,0 +1,59 @@
+namespace MultilinkBackup
+{
+    using System;
+    using System.Windows.Forms;
+
+    public partial class frmMultilinkBackup : Form
+    {
+        private System.ComponentModel.IContainer components;
+        private Button bnt_go;
+        private TextBox textbox_info;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+                this.components.Dispose();
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.bnt_go = new System.Windows.Forms.Button();
+            this.textbox_info = new System.Windows.Forms.TextBox();
+            this.SuspendLayout();
+
+            // bnt_go
+            this.bnt_go.Location = new System.Drawing.Point(13, 13);
+            this.bnt_go.Margin = new System.Windows.Forms.Padding(4);
+            this.bnt_go.Name = "bnt_go";
+            this.bnt_go.Size = new System.Drawing.Size(132, 39);
+            this.bnt_go.TabIndex = 0;
+            this.bnt_go.Text = "Start Backup";
+            this.bnt_go.UseVisualStyleBackColor = true;
+            this.bnt_go.Click += new System.EventHandler(this.bnt_go_Click);
+
+            // textbox_info
+            this.textbox_info.Location = new System.Drawing.Point(13, 59);
+            this.textbox_info.Multiline = true;
+            this.textbox_info.Name = "textbox_info";
+            this.textbox_info.Size = new System.Drawing.Size(603, 281);
+            this.textbox_info.TabIndex = 2;
+
+            // frmMultilinkBackup
+            this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 17F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(628, 352);
+            this.Controls.Add(this.textbox_info);
+            this.Controls.Add(this.bnt_go);
+            this.Font = new System.Drawing.Font("Arial", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.Margin = new System.Windows.Forms.Padding(4);
+            this.Name = "frmMultilinkBackup";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+            this.Text = "Multilink Database Backup (v.1.0)";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmMultilinkBackup_FormClosing);
+
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}
