@@ -35,11 +35,11 @@ namespace MultilinkBackup
 
             var myConnection = new MySqlConnection();
 
-            var msg = "server=127.0.0.1;uid=root;pwd=YOUR_PASSWORD;";
+            var connection_string = "server=127.0.0.1;uid=root;pwd=YOUR_PASSWORD;";
             var datadir = "";
             try
             {
-                myConnection.ConnectionString = msg;
+                myConnection.ConnectionString = connection_string;
                 myConnection.Open();
                 var cmd = new MySqlCommand("show variables  WHERE Variable_Name = 'datadir' ", myConnection);
                 var myReader = cmd.ExecuteReader();
