@@ -35,7 +35,7 @@ namespace MultilinkBackup.Tests
         public void Start_opens_the_window_with_its_button_and_info_box()
         {
             Assert.Equal("Multilink Database Backup (v.1.0)", this.form.Text);
-            Assert.Equal("Start Backup", this.form.Controls["bnt_go"].Text);
+            Assert.Equal("Start Backup", this.form.Controls["btn_go"].Text);
             Assert.True(this.form.Controls["textbox_info"].Visible);
         }
 
@@ -120,7 +120,7 @@ namespace MultilinkBackup.Tests
                     }
                 };
                 timer.Start();
-                ((Button)this.form.Controls["bnt_go"]).PerformClick();
+                ((Button)this.form.Controls["btn_go"]).PerformClick();
             }
 
             return this.form.Controls["textbox_info"].Text;

@@ -6,7 +6,7 @@ namespace MultilinkBackup
     public partial class frmMultilinkBackup : Form
     {
         private System.ComponentModel.IContainer components;
-        private Button bnt_go;
+        private Button btn_go;
         private TextBox textbox_info;
 
         protected override void Dispose(bool disposing)
@@ -18,19 +18,19 @@ namespace MultilinkBackup
 
         private void InitializeComponent()
         {
-            this.bnt_go = new System.Windows.Forms.Button();
+            this.btn_go = new System.Windows.Forms.Button();
             this.textbox_info = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
 
-            // bnt_go
-            this.bnt_go.Location = new System.Drawing.Point(13, 13);
-            this.bnt_go.Margin = new System.Windows.Forms.Padding(4);
-            this.bnt_go.Name = "bnt_go";
-            this.bnt_go.Size = new System.Drawing.Size(132, 39);
-            this.bnt_go.TabIndex = 0;
-            this.bnt_go.Text = "Start Backup";
-            this.bnt_go.UseVisualStyleBackColor = true;
-            this.bnt_go.Click += new System.EventHandler(this.bnt_go_Click);
+            // btn_go
+            this.btn_go.Location = new System.Drawing.Point(13, 13);
+            this.btn_go.Margin = new System.Windows.Forms.Padding(4);
+            this.btn_go.Name = "btn_go";
+            this.btn_go.Size = new System.Drawing.Size(132, 39);
+            this.btn_go.TabIndex = 0;
+            this.btn_go.Text = "Start Backup";
+            this.btn_go.UseVisualStyleBackColor = true;
+            this.btn_go.Click += new System.EventHandler(this.btn_go_Click);
 
             // textbox_info
             this.textbox_info.Location = new System.Drawing.Point(13, 59);
@@ -44,7 +44,7 @@ namespace MultilinkBackup
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(628, 352);
             this.Controls.Add(this.textbox_info);
-            this.Controls.Add(this.bnt_go);
+            this.Controls.Add(this.btn_go);
             this.Font = new System.Drawing.Font("Arial", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.Margin = new System.Windows.Forms.Padding(4);
             this.Name = "frmMultilinkBackup";

@@ -23,7 +23,7 @@ namespace MultilinkBackup
             this.Refresh();
         }
 
-        private void bnt_go_Click(object sender, EventArgs e)
+        private void btn_go_Click(object sender, EventArgs e)
         {
             if (DialogResult.Yes != MessageBox.Show("This backup will take Multilink off-line for 15 minutes\n" + "Run Now?", "Multilink Backup", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly))
             {
